@@ -1,0 +1,14 @@
+using UnityEngine;
+
+public class SelfDestroy : MonoBehaviour {
+	
+	void Start () {
+	}
+	
+	void Update () {
+	}
+	
+	void OnBecameInvisible() {
+		Destroy(gameObject);
+	}
+}
