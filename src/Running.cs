@@ -169,8 +169,8 @@ public class Running : RunningBase
                     clone = Instantiate( prePattern ) as Transform;
                     clone.parent = transform;
                     clone.localScale = new Vector3( 0.1f * Global.mLane, 1, 0.1f * Global.mLane );
-                    Vector3		pos = new Vector3( Global.mLane / 2.0f - 0.5f, 0, tickLength * noteDraw - Global.mLane );
-                    clone.localPosition = pos;
+                    Vector3		posPattern = new Vector3( Global.mLane / 2.0f - 0.5f, 0, tickLength * noteDraw - Global.mLane );
+                    clone.localPosition = posPattern;
                     clone.renderer.material.mainTexture = imgPatterns[patn];
                 }
             }
