@@ -14,26 +14,34 @@ using Xunit;
 
 public class Game
 {
-    static HttpListener server;
     static int port;
+    public static readonly string data = Path.Combine(AppContext.BaseDirectory, "data");
     public readonly List<string> lines = new List<string>();
 
-    public Game(string level = null, bool withServer = true)
+    // A server stand-in of its own on a free port; the shared one by default.
+    public static int StartServer(string dataDir)
     {
-        if (withServer && server == null)
-        {
-            TcpListener l = new TcpListener(IPAddress.Loopback, 0);
-            l.Start();
-            port = ((IPEndPoint)l.LocalEndpoint).Port;
-            l.Stop();
-            server = GameServer.Start(port, Path.Combine(AppContext.BaseDirectory, "data"));
-        }
+        TcpListener l = new TcpListener(IPAddress.Loopback, 0);
+        l.Start();
+        int p = ((IPEndPoint)l.LocalEndpoint).Port;
+        l.Stop();
+        GameServer.Start(p, dataDir);
+        return p;
+    }
+
+    public Game(string level = null, bool withServer = true, int serverPort = 0)
+    {
+        if (withServer && port == 0) port = StartServer(data);
+        if (serverPort == 0) serverPort = port;
         string dir = Path.Combine(Path.GetTempPath(), "rt-tests", Guid.NewGuid().ToString("N"));
-        Environment.SetEnvironmentVariable("RT_SERVER", withServer ? "http://127.0.0.1:" + port : "http://127.0.0.1:1");
+        Environment.SetEnvironmentVariable("RT_SERVER", withServer ? "http://127.0.0.1:" + serverPort : "http://127.0.0.1:1");
         Environment.SetEnvironmentVariable("RT_DATA_PATH", Path.Combine(dir, "data"));
         Environment.SetEnvironmentVariable("RT_CACHE_PATH", Path.Combine(dir, "cache"));
         Environment.SetEnvironmentVariable("RT_UDID", "device-" + Guid.NewGuid().ToString("N"));
         Engine.output = s => lines.Add(s);
+        Global.mLogin = Global.mPreplay = false;
+        Global.mMusicId = Global.mCate = 0;
+        Global.mLane = Global.mMode = 1;
         Levels.Register();
         if (level != null) Load(level);
     }
