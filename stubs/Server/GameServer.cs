@@ -8,12 +8,17 @@ using System.Net;
 using System.Text;
 using System.Threading;
 using System.Web;
+using System.Security.Cryptography;
 using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
 
 public static class GameServer
 {
-    // Billing, for the [purchase] issue; the addpurchase endpoints refuse for now.
+    // Billing: the addpurchase endpoints refuse unless a test's own call sets this.
     public static bool Paid;
+    static readonly Dictionary<string, int> products = new Dictionary<string, int> {
+        { "point1", 1000 }, { "point3", 3000 }, { "point5", 5000 }, { "point9", 10000 }, { "point25", 30000 },
+        { "coin1", 1000 }, { "coin3", 3000 }, { "coin5", 5000 }, { "coin10", 10000 }, { "coin30", 30000 } };
 
     class Song { public int musicid; public string title, artist; public int price, fee; public short lvl; }
     class Album { public int albumid; public string title, artist, msg; public int newprice; public int[] musics; }
@@ -122,6 +127,34 @@ public static class GameServer
             return new { result = ok, coin = u.coin };
         }
 
+        // Credits the product's coins, only when paid: iOS receipt, Google Play signed data, SKT key, T-store coin.
+        object Purchase(string name, User u)
+        {
+            int add = 0;
+            string[] notifyIds = null;
+            if (!Paid) return new { result = false, msg = "Payment was not made." };
+            switch (name) {
+            case "addpurchase":
+                products.TryGetValue(((string)JObject.Parse(S("receipt"))["productid"] ?? "").Split('.').Last(), out add);
+                break;
+            case "addpurchase_pl":
+                var orders = JObject.Parse(S("signedData"))["orders"];
+                add = orders.Sum(o => products.GetValueOrDefault((string)o["productId"] ?? ""));
+                notifyIds = orders.Select(o => (string)o["notificationId"]).ToArray();
+                break;
+            case "addpurchase_skt":
+                string src = "SALT_PART_1" + u.userid + "SALT_PART_2OA00000001SALT_PART_3RTapSK.coin" + I("coin") + "SALT_PART_4" + S("timestamp") + "SALT_PART_5";
+                if (S("pkey") == Convert.ToHexString(MD5.HashData(Encoding.ASCII.GetBytes(src)))) add = I("coin");
+                break;
+            default:
+                if (products.ContainsValue(I("coin")) && S("mdn").Length > 0) add = I("coin");
+                break;
+            }
+            if (add == 0) return new { result = false, msg = "The purchase was refused." };
+            u.coin += add;
+            return new { result = true, coin = u.coin, transId = "t" + u.coin, msg = add + " coins added.", notifyIds };
+        }
+
         object Route(string name)
         {
             User u;
@@ -182,7 +215,7 @@ public static class GameServer
             case "addpurchase_ts":
             case "addpurchase_pl":
             case "addpurchase_skt":
-                return new { result = false, msg = "Purchases are not available." };
+                return Purchase(name, U());
             }
             throw new Fail(404);
         }

@@ -75,7 +75,8 @@ namespace UnityEngine
             Rect a = Absolute(r);
             Rect seen = Intersect(a, clips[clips.Count - 1]);
             if (seen.width <= 0 || seen.height <= 0) return false;
-            items.Add(string.Format("{0} {1} [{2:0} {3:0} {4:0} {5:0}]{6}", kind, what, a.x, a.y, a.width, a.height, enabled ? "" : " disabled"));
+            items.Add(string.Format("{0} {1} [{2} {3} {4} {5}]{6}", kind, what, Mathf.RoundToInt(a.x), Mathf.RoundToInt(a.y),
+                Mathf.RoundToInt(a.width), Mathf.RoundToInt(a.height), enabled ? "" : " disabled"));
             return true;
         }
 
