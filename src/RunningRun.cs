@@ -138,6 +138,7 @@ public class RunningRun : RunningBase {
 	float audioTime = -1;
 
 	void Update() {
+		base.Update();
 		if (sNotes == null) return;
 
 		if (playStatus == PLAYSTATUS.PAUSE) return;
