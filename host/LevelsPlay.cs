@@ -36,6 +36,7 @@ public static partial class Levels
         run.preNote = PlayNote();
         GameObject pattern = Build.Prefab("prePattern");
         Build.Quad(pattern);
+        pattern.AddComponent<FadeDestroy>().phase1end = 4; // fades out over the notes' way down
         run.prePattern = pattern.transform;
         run.imgPatterns = Build.Texs("imgPatterns", 3, 256, 256);
 
