@@ -6,6 +6,7 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
@@ -39,6 +40,8 @@ public class Game
         Environment.SetEnvironmentVariable("RT_CACHE_PATH", Path.Combine(dir, "cache"));
         Environment.SetEnvironmentVariable("RT_UDID", "device-" + Guid.NewGuid().ToString("N"));
         Engine.output = s => lines.Add(s);
+        foreach (string cached in new[] { "mUdid", "mBid" }) // Global keeps the ids it read first
+            typeof(Global).GetField(cached, BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
         Global.mLogin = Global.mPreplay = false;
         Global.mMusicId = Global.mCate = 0;
         Global.mLane = Global.mMode = 1;

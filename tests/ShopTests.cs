@@ -1,0 +1,144 @@
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+public class ShopTests
+{
+    // Logs in (notices closed) and opens the Rhythm Run song list.
+    static Game SongList()
+    {
+        return new Game("Title").Do("wait 0.2").Tap("button btnClose").Do("wait 0.1", "tap 725 142", "wait 0.5");
+    }
+
+    static string Post(string call, params string[] fields)
+    {
+        WWWForm form = new WWWForm();
+        Global.GetLoginParam(form);
+        for (int i = 0; i < fields.Length; i += 2) form.AddField(fields[i], fields[i + 1]);
+        return new WWW(Global.GetBaseUrl() + call, form).text;
+    }
+
+    static string Cache(string file) { return Path.Combine(Application.temporaryCachePath, "music", file); }
+
+    // Job 7
+    [Fact]
+    public void SongDetailKeepsSpeedPrelistensBuysAndPlays()
+    {
+        Game game = SongList().Tap("\"Coin Groove\"").Do("wait 0.1");
+        Assert.Equal(11, Camera.main.GetComponent<MusicSelect>().mPopup);
+        game.Tap("btnSpeed[2]").Do("wait 1");
+        Assert.Equal(2f, PlayerPrefs.GetFloat("speed", 0));
+        AudioSource pre = GameObject.Find("Prelisten").GetComponent<AudioSource>();
+        Assert.True(pre.isPlaying);
+        Assert.Equal(AudioClip.FromMp3(File.ReadAllBytes(Path.Combine(Game.data, "music/102/listen.mp3"))).length, pre.clip.length);
+        Assert.True(GameObject.Find("Music").GetComponent<AudioSource>().volume < 0.5f);
+        game.Tap("button btnBuy").Do("wait 0.1");
+        Assert.Equal(500, Global.mCoin);
+        Assert.Contains("\"9,999\" lblValue", game.Screen());
+        Assert.Contains("\"cnt\":9999", Post("listmusic", "lane", "1", "mode", "1"));
+        game.Tap("button btnPlay");
+        Assert.Equal("MusicLoading", Engine.levelName);
+        Assert.False(Global.mPreplay);
+        Assert.Equal(102, Global.mMusicId);
+    }
+
+    [Fact]
+    public void PreplayOfAPricedSongLoadsItAsAPreplay()
+    {
+        SongList().Tap("\"Gold Rush\"").Do("wait 0.1").Tap("button btnPreplay");
+        Assert.Equal("MusicLoading", Engine.levelName);
+        Assert.True(Global.mPreplay);
+    }
+
+    [Fact]
+    public void BuyWithTooFewCoinsOpensTheCoinShop()
+    {
+        SongList().Tap("\"Gold Rush\"").Do("wait 0.1").Tap("button btnBuy");
+        Assert.Equal(1, Camera.main.GetComponent<MusicSelect>().mPopup);
+        Assert.Equal(1000, Global.mCoin);
+    }
+
+    // Job 9
+    [Fact]
+    public void AlbumTabListsAlbumsAndItsSongsAndBuyOwnsThemAll()
+    {
+        Game game = SongList().Tap("button btnsTop[1]").Tap("toggle btnShops[1]").Do("wait 0.1");
+        Assert.Contains("texture getalbumdata", game.Screen());
+        game.Tap("\"Stand-in Hits\"").Do("wait 0.1");
+        Assert.Contains("\"Coin Groove\"", game.Screen());
+        Assert.Contains("\"Gold Rush\"", game.Screen());
+        game.Tap("button btnBuy").Do("wait 0.1");
+        Assert.Equal(200, Global.mCoin);
+        Assert.Contains("\"Purchased\"", game.Screen());
+        game.Do("key escape", "wait 0.1", "key escape", "wait 0.1");
+        Assert.Equal(3, game.Screen().Split("btnDetails[2]").Length - 1);
+    }
+
+    // Job 11
+    [Fact]
+    public void LoadingCachesTheSongCountsThePlayChargesTheFeeAndStartsPlayTap()
+    {
+        Game game = new Game();
+        Directory.CreateDirectory(Cache("999"));
+        Global.mCoin = 1000;
+        Global.mMusicId = 102;
+        Global.mLane = 4;
+        game.Load("MusicLoading");
+        game.Do("wait 0.2");
+        Assert.True(File.Exists(Cache("102/jacket.png")));
+        Assert.True(File.Exists(Cache("102/music.mp3")));
+        Assert.False(Directory.Exists(Cache("999")));
+        Assert.Equal(1, PlayerPrefs.GetInt("play102"));
+        Assert.Equal(900, Global.mCoin);
+        Assert.Equal("PlayTap", Engine.levelName);
+        Assert.True(game.Printed("Downloading 4BEZ.txt"));
+    }
+
+    [Fact]
+    public void APreplayLoadsWithoutAFeeAndARunGoesToPlayRun()
+    {
+        Game game = new Game();
+        Global.mCoin = 1000;
+        Global.mMusicId = 103;
+        Global.mPreplay = true;
+        game.Load("MusicLoading");
+        game.Do("wait 0.2");
+        Assert.Equal("PlayRun", Engine.levelName);
+        Assert.True(File.Exists(Cache("103/music.mp3")));
+        Assert.Contains("\"coin\":1000", Post("login"));
+    }
+
+    [Fact]
+    public void CanplayRefusedForTooFewCoinsGoesBackToMusicSelect()
+    {
+        string dir = Path.Combine(Path.GetTempPath(), "rt-tests", System.Guid.NewGuid().ToString("N"));
+        Directory.CreateDirectory(dir);
+        File.WriteAllText(Path.Combine(dir, "catalog.json"), File.ReadAllText(Path.Combine(Game.data, "catalog.json")).Replace("\"startCoins\": 1000", "\"startCoins\": 0"));
+        Game game = new Game(null, true, Game.StartServer(dir));
+        Global.mMusicId = 102;
+        game.Load("MusicLoading");
+        game.Do("wait 0.2");
+        Assert.Equal("MusicSelect", Engine.levelName);
+        Assert.False(File.Exists(Cache("102/music.mp3")));
+    }
+
+    // Server rules
+    [Fact]
+    public void BuyingIsRefusedWithoutCoinsAndAnOwnedSongPlaysWithoutAFee()
+    {
+        new Game();
+        Assert.Equal("{\"result\":false,\"coin\":1000}", Post("buymusic", "musicid", "103"));
+        Assert.Equal("{\"result\":true,\"coin\":500}", Post("buymusic", "musicid", "102"));
+        Assert.Equal("{\"result\":true,\"coin\":500}", Post("startplay", "musicid", "102"));
+    }
+
+    [Fact]
+    public void EndplayKeepsTheBestScoreForItsLaneAndMode()
+    {
+        new Game();
+        Post("endplay", "musicid", "101", "lane", "4", "mode", "1", "score", "500", "rank", "2");
+        Post("endplay", "musicid", "101", "lane", "4", "mode", "1", "score", "300", "rank", "4");
+        Assert.Contains("\"cnt\":0,\"score\":500,\"rank\":2", Post("listmusic", "lane", "4", "mode", "1"));
+        Assert.Contains("\"cnt\":0,\"score\":0,\"rank\":0", Post("listmusic", "lane", "4", "mode", "2"));
+    }
+}
