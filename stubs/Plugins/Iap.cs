@@ -1,5 +1,6 @@
 // Stand-in for the maker's device and store plug-ins (Iap on iOS, IapDroid on Android): ids from settings, no billing unless a test sets Iap.paid.
 using System;
+using System.Collections;
 using System.Globalization;
 using Newtonsoft.Json;
 using UnityEngine;
@@ -31,10 +32,15 @@ public class Iap {
 	public static void FinishTransaction(string transId) {
 	}
 
-	// As the plug-ins' UnitySendMessage: a message to the IapDelegate on the object named "Iap".
+	// As the plug-ins' UnitySendMessage: a message to the IapDelegate on the object named "Iap", delivered on a later frame.
 	internal static void Send(string method, object value) {
 		GameObject iap = GameObject.Find("Iap");
-		if (iap != null) iap.SendMessage(method, value);
+		if (iap != null) iap.GetComponent<MonoBehaviour>().StartCoroutine(Later(iap, method, value));
+	}
+
+	static IEnumerator Later(GameObject iap, string method, object value) {
+		yield return null;
+		iap.SendMessage(method, value);
 	}
 }
 

@@ -144,7 +144,7 @@ public static class GameServer
                 break;
             case "addpurchase_skt":
                 string src = "SALT_PART_1" + u.userid + "SALT_PART_2OA00000001SALT_PART_3RTapSK.coin" + I("coin") + "SALT_PART_4" + S("timestamp") + "SALT_PART_5";
-                if (S("pkey") == Convert.ToHexString(MD5.HashData(Encoding.ASCII.GetBytes(src)))) add = I("coin");
+                if (products.ContainsValue(I("coin")) && S("pkey") == Convert.ToHexString(MD5.HashData(Encoding.ASCII.GetBytes(src)))) add = I("coin");
                 break;
             default:
                 if (products.ContainsValue(I("coin")) && S("mdn").Length > 0) add = I("coin");
