@@ -45,6 +45,9 @@ public class Game
         Global.mLogin = Global.mPreplay = false;
         Global.mMusicId = Global.mCate = 0;
         Global.mLane = Global.mMode = 1;
+        Global.mCoin = 0;
+        Global.mUserId = 0;
+        MusicLoading.playScene = true;
         Levels.Register();
         if (level != null) Load(level);
     }
