@@ -46,6 +46,8 @@ public class Game
         Global.mMusicId = Global.mCate = 0;
         Global.mLane = Global.mMode = 1;
         Global.mCoin = 0;
+        Global.mVibrate = true;
+        Global.mSpeedRate = 1;
         Global.mUserId = 0;
         MusicLoading.playScene = true;
         Levels.Register();

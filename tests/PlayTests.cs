@@ -34,8 +34,6 @@ public class PlayTests
         Global.mLane = lane;
         Global.mMode = mode;
         Global.mPreplay = preplay;
-        Global.mVibrate = true;
-        MusicLoading.playScene = true;
         game.Load("MusicLoading");
         Until(lane == 1 ? "PlayRun" : "PlayTap");
     }
