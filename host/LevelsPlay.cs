@@ -1,4 +1,5 @@
 // The play levels: PlayTap (Running, 4-6 lanes) and PlayRun (RunningRun, Rhythm Run), with their prefabs and HUD.
+using System.Linq;
 using UnityEngine;
 
 public static partial class Levels
@@ -244,8 +245,7 @@ public static partial class Levels
         GameObject go = Build.Prefab(name);
         Build.Quad(go, Build.Tex(name));
         string[] clips = { "idle", "ready", "run", "attack_normal", "attack_quick", "line_up", "line_down", "dazzle" };
-        Animation anim = Build.Anim(go, clips);
-        foreach (string clip in clips) anim.AddClip(new AnimationClip(clip + "_fever", 0.5f), clip + "_fever");
+        Build.Anim(go, clips.Concat(clips.Select(clip => clip + "_fever")).ToArray());
         CharRun cr = go.AddComponent<CharRun>();
         cr.renBooster = PlayRen("Booster", go.transform);
         cr.emitterBooster = cr.renBooster.gameObject.AddComponent<ParticleEmitter>();

@@ -12,7 +12,6 @@ namespace UnityEngine
 
     public class Texture2D : Texture
     {
-        public byte[] bytes;
         public Texture2D(int width, int height) { this.width = width; this.height = height; }
 
         // Width and height from the PNG's IHDR chunk; null if the data is no PNG.
@@ -22,7 +21,7 @@ namespace UnityEngine
             if (data == null || data.Length < 24) return null;
             for (int i = 0; i < 8; i++) if (data[i] != sig[i]) return null;
             if (data[12] != 'I' || data[13] != 'H' || data[14] != 'D' || data[15] != 'R') return null;
-            return new Texture2D(BigEndian(data, 16), BigEndian(data, 20)) { bytes = data };
+            return new Texture2D(BigEndian(data, 16), BigEndian(data, 20));
         }
 
         static int BigEndian(byte[] d, int i) { return d[i] << 24 | d[i + 1] << 16 | d[i + 2] << 8 | d[i + 3]; }

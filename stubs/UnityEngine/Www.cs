@@ -20,7 +20,7 @@ namespace UnityEngine
     {
         static readonly HttpClient client = new HttpClient(new HttpClientHandler { UseProxy = false }) { Timeout = TimeSpan.FromSeconds(10) };
 
-        public readonly string url;
+        readonly string url;
         public bool isDone { get; private set; }
         public float progress { get { return isDone ? 1f : 0f; } }
         public string error { get; private set; }
