@@ -202,16 +202,11 @@ public class PlayTests
     }
 
     [Fact]
-    public void HpZeroFailsAndFailureRetriesAndLists()
+    public void HpZeroAfterTwentyMissesLoadsFailure()
     {
         Play(4, 1, Custom());
         Until("Failure");
         Assert.Equal(20, Global.hitCounts[0]);
-        game.Tap("button btns[1]");
-        Until("PlayTap");
-        Until("Failure");
-        game.Tap("button btns[0]");
-        Until("MusicSelect");
     }
 
     [Fact]

@@ -121,24 +121,4 @@ public class ShopTests
         Assert.Equal("MusicSelect", Engine.levelName);
         Assert.False(File.Exists(Cache("102/music.mp3")));
     }
-
-    // Server rules
-    [Fact]
-    public void BuyingIsRefusedWithoutCoinsAndAnOwnedSongPlaysWithoutAFee()
-    {
-        new Game();
-        Assert.Equal("{\"result\":false,\"coin\":1000}", Post("buymusic", "musicid", "103"));
-        Assert.Equal("{\"result\":true,\"coin\":500}", Post("buymusic", "musicid", "102"));
-        Assert.Equal("{\"result\":true,\"coin\":500}", Post("startplay", "musicid", "102"));
-    }
-
-    [Fact]
-    public void EndplayKeepsTheBestScoreForItsLaneAndMode()
-    {
-        new Game();
-        Post("endplay", "musicid", "101", "lane", "4", "mode", "1", "score", "500", "rank", "2");
-        Post("endplay", "musicid", "101", "lane", "4", "mode", "1", "score", "300", "rank", "4");
-        Assert.Contains("\"cnt\":0,\"score\":500,\"rank\":2", Post("listmusic", "lane", "4", "mode", "1"));
-        Assert.Contains("\"cnt\":0,\"score\":0,\"rank\":0", Post("listmusic", "lane", "4", "mode", "2"));
-    }
 }

@@ -1,5 +1,5 @@
 // Stand-in for Unity's built-in components: Renderer, Material, Mesh, TextMesh, GUITexture, ParticleEmitter,
-// Animation, AudioSource, Camera, BoxCollider and Physics.Raycast (see README and ENGINE.md). Nothing is drawn.
+// Animation, AudioSource, Camera, BoxCollider and Physics.Raycast (see README). Nothing is drawn.
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,5 +1,5 @@
 // Stand-in for the Unity player loop: the driver the host uses to register levels, run frames,
-// feed touches and keys, and read what the last frame drew (see README and ENGINE.md).
+// feed touches and keys, and read what the last frame drew (see README).
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -1,4 +1,4 @@
-// Stand-in for Unity's Object, GameObject, Component, Behaviour and MonoBehaviour (see README and ENGINE.md).
+// Stand-in for Unity's Object, GameObject, Component, Behaviour and MonoBehaviour (see README).
 using System;
 using System.Collections;
 using System.Collections.Generic;

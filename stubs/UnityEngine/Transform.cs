@@ -1,4 +1,4 @@
-// Stand-in for Unity's Transform (see README and ENGINE.md).
+// Stand-in for Unity's Transform (see README).
 using System.Collections;
 using System.Collections.Generic;
 
