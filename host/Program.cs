@@ -24,7 +24,8 @@ public static class Program
         while (!Engine.quit && (line = input.ReadLine()) != null)
         {
             if (echo && line.Trim().Length > 0) Engine.Print("> " + line.Trim());
-            if (!Run(line)) break;
+            try { if (!Run(line)) break; }
+            catch (Exception e) when (e is FormatException || e is IndexOutOfRangeException) { Run("help"); }
         }
         return 0;
     }

@@ -36,7 +36,7 @@ public class BgBase : MonoBehaviour {
         Vector2 size;
         size.x = tex.width * scrRatio;
         size.y = tex.height * scrRatio;
-        GUI.DrawTexture(new Rect(scrWidth / 2.0f - tex.width / 2, scrHeight / 2.0f - tex.height / 2, size.x, size.y), tex);
+        GUI.DrawTexture(new Rect(scrWidth / 2.0f - size.x / 2, scrHeight / 2.0f - size.y / 2, size.x, size.y), tex);
         idxLoading++;
 
         if (idxLoading >= texLoadings.Length) {

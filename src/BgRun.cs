@@ -36,7 +36,7 @@ public class BgRun : MonoBehaviour {
 			elapsed = Random.Range(0, freq);
 			var pos = new Vector3(xPos, Random.Range(-yPos,yPos), Random.Range(-zPos,zPos));
 			var rot = transform.rotation;
-			rot.y = 180;
+			rot *= Quaternion.Euler(0, 180, 0);
 
 			Transform curBac = Instantiate(prefab, pos, rot) as Transform;
 			var texs = bgtexs[Global.stageIdx].obj;

@@ -77,7 +77,7 @@ public class CharSelect : MonoBehaviour {
                         dicFingers.Remove(t.fingerId);
                     }
                 } else if (t.phase == TouchPhase.Began && i >= 0) {
-                    dicFingers.Add(t.fingerId, i);
+                    dicFingers[t.fingerId] = i;
                 }
             }
         }

@@ -5,10 +5,10 @@ public class FakeRun : MonoBehaviour {
 	public float amount = 2;
 	
 	void Start () {
-	
+		iTween.MoveTo(gameObject, iTween.Hash("x",amount, "time",speed, "looptype", iTween.LoopType.loop, "easetype", iTween.EaseType.linear, "islocal", true));
 	}
 	
 	void Update () {
-		iTween.MoveTo(gameObject, iTween.Hash("x",amount, "time",speed, "looptype", iTween.LoopType.loop, "easetype", iTween.EaseType.linear, "islocal", true));
+	
 	}
 }

@@ -90,7 +90,7 @@ public class Help : BgBase {
 
         size.x = pageIndis[0].width * scrRatio;
         size.y = pageIndis[0].height * scrRatio;
-        startX = (scrWidth - (size.x * 2 - 1) * pages.Length) / 2;
+        startX = (scrWidth - size.x * (pages.Length * 2 - 1)) / 2;
         posY = scrHeight / 9 * 8;
         for (int j=0; j<pages.Length; j++) {
             rect = new Rect(startX, posY, size.x, size.y);

@@ -85,7 +85,7 @@ public class Intro : MonoBehaviour {
 			
 			sz.x = pageIndis[0].width * scrRatio;
 			sz.y = pageIndis[0].height * scrRatio;
-			float x = (scrWidth - (sz.x * 2 - 1) * pages.Length) / 2;
+			float x = (scrWidth - sz.x * (pages.Length * 2 - 1)) / 2;
 			float y = scrHeight / 7f * 6f;
 			for(i = 0; i < pages.Length; i++) {
 				imgRect = new Rect(x, y, sz.x, sz.y);

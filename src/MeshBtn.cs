@@ -34,7 +34,7 @@ public class MeshBtn : MonoBehaviour {
 			
 			if(t.phase == TouchPhase.Began) {
 				if(bOn) {
-					dicFingers.Add(t.fingerId, bOn);
+					dicFingers[t.fingerId] = bOn;
 					ShowTex();
 				}
 			} else if(t.phase == TouchPhase.Ended || t.phase == TouchPhase.Canceled) {

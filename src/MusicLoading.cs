@@ -179,6 +179,7 @@ public class MusicLoading : BgBase {
 
 	private IEnumerator DownloadFile(bool save) {
 		bool fDone = false;
+		int tries = 0;
 		if (!save || !File.Exists(mPathHome + filename)) {
 			do {
 				Debug.Log("Downloading " + filename);
@@ -200,7 +201,7 @@ public class MusicLoading : BgBase {
 						fs.Close();
 					}
 				}
-			} while (!fDone);
+			} while (!fDone && ++tries < 3);
 		}
 
 		// use cache file

@@ -281,6 +281,9 @@ public class MusicSelect : BgBase {
 		
 		float maxPos;
 		switch (mPopup) {
+		case 2:
+			maxPos = Mathf.Max(0.0F, GetListCellHeight() * mAlbums.Length - rectList.height);
+			break;
 		case 3:
 			maxPos = Mathf.Max(0.0F, 60.0F * txtRatio * mAlbumMusics.Length - rectList.height);
 			break;
@@ -335,6 +338,7 @@ public class MusicSelect : BgBase {
 								dicImage.Add(music.musicid, www.texture);
 								music.image = www.texture;
 							}
+							else dicImage.Add(music.musicid, null);
 							break;
 						}
 					}
@@ -369,6 +373,7 @@ public class MusicSelect : BgBase {
 								dicAlbumImage.Add(album.albumid, www.texture);
 								album.image = www.texture;
 							}
+							else dicAlbumImage.Add(album.albumid, null);
 							break;
 						}
 					}
@@ -1078,7 +1083,7 @@ public class MusicSelect : BgBase {
 						rectList = rect1;
 					}
 					size1 = new Vector2(rect1.width, GetListCellHeight());
-					rect2 = new Rect(0, 0, size1.x, Mathf.Max(rect1.height, size1.y * mMusicList.Length));
+					rect2 = new Rect(0, 0, size1.x, Mathf.Max(rect1.height, size1.y * mAlbums.Length));
 					
 					yNext = 0;
 					GUI.BeginScrollView(rect1, new Vector2(0.0F, scrollPos), rect2);

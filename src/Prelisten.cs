@@ -26,6 +26,7 @@ public class Prelisten : MonoBehaviour
 			if(musicId != musicSelect.musicIdSelected)
 			{
 				audioSrc.Stop();
+				phase = 11;
 				musicId = musicSelect.musicIdSelected;
 				StartCoroutine(Listen());
 			}
@@ -89,6 +90,7 @@ public class Prelisten : MonoBehaviour
 			
 			www = new WWW("file://" + path);
 			audioSrc.clip = www.audioClip;
+			elap = 0f;
 			phase = 1;
 		}
 	}

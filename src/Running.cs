@@ -423,7 +423,7 @@ NOT_HIT:
                     prev.trackJudge = prev.track = hitTrack;
                     prev.time = timeProg - touch.deltaTime;
 
-                    mTouchDic.Add( touch.fingerId, prev );
+                    mTouchDic[touch.fingerId] = prev;
 
                     HndlTrackTouch( prev.track, true );
 

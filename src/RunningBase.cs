@@ -159,6 +159,7 @@ public abstract class RunningBase : BgBase
                 if (scoreMag == 6) {
                     CancelInvoke( "CancelCombo" );
                     Invoke( "CancelCombo", 10.0f );
+                    timeFeverEnd = timeProg + 10.0f;
                     scoreMag = 10;
                     Global.isFever = true;
                     HndlFeverChg();
@@ -209,6 +210,7 @@ public abstract class RunningBase : BgBase
             timePause = audioSrc.time;
             playStatusBack = playStatus;
             playStatus = PLAYSTATUS.PAUSE;
+            CancelInvoke( "CancelCombo" );
         }
     }
 
@@ -221,6 +223,8 @@ public abstract class RunningBase : BgBase
 				timeProg = audioSrc.time;
 				audioSrc.Play();
 			}
+            if (Global.isFever)
+                Invoke( "CancelCombo", timeFeverEnd - timeProg );
         }
     }
 
@@ -230,6 +234,7 @@ public abstract class RunningBase : BgBase
     }
 
     private float       timePause;
+    private float       timeFeverEnd;
 
     private void OnGUI()
     {

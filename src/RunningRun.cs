@@ -339,7 +339,7 @@ public class RunningRun : RunningBase {
 					td = new TouchData();
 					td.position = touch.position;
 					td.time = timeProg - touch.deltaTime;
-					mTouchDic.Add(touch.fingerId, td);
+					mTouchDic[touch.fingerId] = td;
 					if (cursorState == CursorState.IDLE) {
 						TouchFx(true);
 						cursorState = CursorState.FOCUSING;

@@ -113,7 +113,7 @@ public class Title : BgBase {
 					if(pages.Length > 1){
 						size.x = pageIndis[0].width * scrRatio;
 						size.y = pageIndis[0].height * scrRatio;
-						float x = (scrWidth - (size.x * 2 - 1) * pages.Length) / 2f;
+						float x = (scrWidth - size.x * (pages.Length * 2 - 1)) / 2f;
 						float y = scrHeight * 0.9f;
 						for(int i = 0; i < pages.Length; i++){
 							r = new Rect(x, y, size.x, size.y);

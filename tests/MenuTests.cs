@@ -146,7 +146,7 @@ public class MenuTests
         Game game = new Game("Help");
         game.Do("down 0 600 240", "move 0 300 240", "up 0", "wait 1");
         Assert.Contains("texture pages[1] [0 0 800 480]", game.Screen());
-        Assert.Contains("pageIndis[1] [386", game.Screen());
+        Assert.Contains("pageIndis[1] [392", game.Screen());
         game.Tap("button btnBack").Do("wait 0.2");
         Assert.Equal("MusicSelect", Engine.levelName);
     }
@@ -157,7 +157,7 @@ public class MenuTests
         Game game = new Game("Intro");
         game.Tap("button btns[1]").Do("down 0 600 240", "move 0 300 240", "up 0", "wait 1");
         Assert.Contains("texture pages[1] [50 40 700 400]", game.Screen());
-        Assert.Contains("pageIndis[1] [386", game.Screen());
+        Assert.Contains("pageIndis[1] [392", game.Screen());
         game.Do("tap 780 20", "wait 0.1").Tap("button btns[0]").Do("wait 0.1");
         Assert.Equal("MusicSelect", Engine.levelName);
     }

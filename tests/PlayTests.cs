@@ -127,10 +127,10 @@ public class PlayTests
         Assert.Equal(z, GameObject.Find("Running").transform.position.z);
         game.Tap("button btnPauses[1]").Do("wait 0.5");
         Assert.InRange(MusicTime(), paused + 0.49f, paused + 0.55f);
-        game.Do("key escape", "wait 0.5");
+        game.Do("down 1 " + Board(0), "key escape", "up 1", "wait 0.5");
         Assert.Contains("button btnPauses[1]", game.Screen());
         paused = MusicTime();
-        game.Tap("button btnPauses[1]").Do("pause", "wait 0.5");
+        game.Tap("button btnPauses[1]").Do("down 1 " + Board(0), "up 1", "pause", "wait 0.5");
         Assert.Contains("button btnPauses[0]", game.Screen());
         Assert.InRange(MusicTime(), paused, paused + 0.05f);
         game.Tap("button btnPauses[0]");
@@ -138,11 +138,12 @@ public class PlayTests
         Assert.False(MusicLoading.playScene);
 
         Play(1);
-        To(0.5f).Do("key escape");
+        To(0.5f).Do("down 1 400 240", "key escape", "up 1");
         paused = MusicTime();
         game.Do("wait 0.5");
         Assert.Equal(paused, MusicTime());
         Assert.Contains("button btnPauses[1]", game.Screen());
+        game.Tap("button btnPauses[1]").Do("down 1 400 240");
     }
 
     [Fact]

@@ -74,6 +74,30 @@ public class ShopTests
         Assert.Equal(3, game.Screen().Split("btnDetails[2]").Length - 1);
     }
 
+    [Fact]
+    public void ImagesTheServerLacksAreSkippedAndTheAlbumListScrollsByItsOwnLength()
+    {
+        string dir = Path.Combine(Path.GetTempPath(), "rt-tests", System.Guid.NewGuid().ToString("N")), albums = "";
+        foreach (int id in new[] { 109, 101 })
+        {
+            Directory.CreateDirectory(Path.Combine(dir, "music", "" + id));
+            File.Copy(Path.Combine(Game.data, "music", "101", "RREZ.txt"), Path.Combine(dir, "music", "" + id, "RREZ.txt"));
+        }
+        File.Copy(Path.Combine(Game.data, "music", "101", "jacket.png"), Path.Combine(dir, "music", "101", "jacket.png"));
+        Directory.CreateDirectory(Path.Combine(dir, "album"));
+        File.Copy(Path.Combine(Game.data, "album", "11.png"), Path.Combine(dir, "album", "11.png"));
+        for (int id = 12; id < 19; id++) albums += "{\"albumid\": " + (id == 18 ? 11 : id) + ", \"title\": \"Album " + id + "\", \"musics\": [101]},";
+        File.WriteAllText(Path.Combine(dir, "catalog.json"), "{\"songs\": [{\"musicid\": 109, \"title\": \"No Jacket\", \"lvl\": 1}, {\"musicid\": 101, \"title\": \"Jacket\", \"lvl\": 1}], \"albums\": [" + albums + "]}");
+        Game game = new Game("Title", true, Game.StartServer(dir));
+        game.Do("wait 0.2", "tap 725 142", "wait 0.5");
+        Assert.Equal(1, game.Screen().Split("texture getdata").Length - 1);
+        game.Tap("button btnsTop[1]").Tap("toggle btnShops[1]").Do("wait 0.1");
+        Assert.DoesNotContain("Album 18", game.Screen());
+        game.Do("down 0 560 400", "move 0 560 300", "move 0 560 200", "move 0 560 100", "up 0", "wait 1");
+        Assert.Contains("label \"Album 18\"", game.Screen());
+        Assert.Contains("texture getalbumdata", game.Screen());
+    }
+
     // Job 11
     [Fact]
     public void LoadingCachesTheSongCountsThePlayChargesTheFeeAndStartsPlayTap()
@@ -109,7 +133,7 @@ public class ShopTests
     }
 
     [Fact]
-    public void CanplayRefusedForTooFewCoinsGoesBackToMusicSelect()
+    public void CanplayRefusedForTooFewCoinsOrAChartTheServerLacksGoesBackToMusicSelect()
     {
         string dir = Path.Combine(Path.GetTempPath(), "rt-tests", System.Guid.NewGuid().ToString("N"));
         Directory.CreateDirectory(dir);
@@ -120,5 +144,11 @@ public class ShopTests
         game.Do("wait 0.2");
         Assert.Equal("MusicSelect", Engine.levelName);
         Assert.False(File.Exists(Cache("102/music.mp3")));
+
+        Global.mLane = 5;
+        Global.mPreplay = true;
+        game.Load("MusicLoading");
+        game.Do("wait 0.2");
+        Assert.Equal("MusicSelect", Engine.levelName);
     }
 }

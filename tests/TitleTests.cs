@@ -27,10 +27,10 @@ public class TitleTests
         game.Do("wait 0.2");
         string first = game.Screen();
         Assert.Contains("texture getnotice [0 0 800 480]", first);
-        Assert.Contains("pageIndis[1] [369", first);
+        Assert.Contains("pageIndis[1] [376", first);
         game.Do("down 0 600 240", "move 0 300 240", "up 0", "wait 1");
         string second = game.Screen();
-        Assert.Contains("pageIndis[1] [401", second);
+        Assert.Contains("pageIndis[1] [408", second);
         Assert.Contains("texture getnotice [-800 0 800 480]", second);
         Assert.Contains("texture getnotice [0 0 800 480]", second);
         game.Tap("button btnClose").Do("wait 0.1");
