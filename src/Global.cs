@@ -62,9 +62,9 @@ public class Global {
         }
 
         public ScoreData(SerializationInfo info, StreamingContext ctxt) {
-            modeId = (int)info.GetInt32("modeId");
-            maxScore = (int)info.GetInt32("maxScore");
-            rank = (byte)info.GetByte("rank");
+            modeId = info.GetInt32("modeId");
+            maxScore = info.GetInt32("maxScore");
+            rank = info.GetByte("rank");
         }
 
         void ISerializable.GetObjectData(SerializationInfo info, StreamingContext context) {

@@ -208,7 +208,7 @@ public class MusicSelect : BgBase {
 		if (!mModeSelect) {
 			RefreshList();
 		}
-		vibrate = Global.mVibrate = PlayerPrefs.GetInt("vibrate", 1) == 0 ? false : true;
+		vibrate = Global.mVibrate = PlayerPrefs.GetInt("vibrate", 1) != 0;
 		
 		// 게임내 배속 값 변경 (이전 값으로 초기화 기록)
 		Global.mSpeedRate = PlayerPrefs.GetFloat("speed", 1.0f);
@@ -665,7 +665,7 @@ public class MusicSelect : BgBase {
 			if (mTstoreMode == 1) {
 				tex = tstoreBg;
 				size = new Vector2(tex.width * scrRatio, tex.height * scrRatio);
-				rect = new Rect(((float)scrWidth-size.x)/2, ((float)scrHeight-size.y)/2, size.x, size.y);
+				rect = new Rect((scrWidth-size.x)/2, (scrHeight-size.y)/2, size.x, size.y);
 				Rect rectBg = rect;
 				GUI.DrawTexture(rect, tex);
 				
@@ -747,7 +747,7 @@ public class MusicSelect : BgBase {
 			else {
 				tex = tstoreOtpBg;
 				size = new Vector2(tex.width * scrRatio, tex.height * scrRatio);
-				rect = new Rect(((float)scrWidth-size.x)/2, ((float)scrHeight-size.y)/2, size.x, size.y);
+				rect = new Rect((scrWidth-size.x)/2, (scrHeight-size.y)/2, size.x, size.y);
 				Rect rectBg = rect;
 				GUI.DrawTexture(rect, tex);
 				
@@ -888,7 +888,7 @@ public class MusicSelect : BgBase {
 					xRank = 155.0F * scrRatio;
 					
 					// image rect
-					fFrameSize = (float)texFrames[0].width * txtRatio;
+					fFrameSize = texFrames[0].width * txtRatio;
 					fImageSize = fFrameSize - 8.0F * txtRatio;
 					fImageY = (size1.y - fFrameSize) * 0.5F;
 					fImageX = (size1.y - fImageSize) * 0.5F;
@@ -966,8 +966,8 @@ public class MusicSelect : BgBase {
 					size.x = tex.width * scrRatio;
 					size.y = tex.height * scrRatio;
 					
-					bool on = GUI.Toggle(new Rect(x, yNext, size.x, size.y), !((mPopup == 1) != (i == 0)), string.Empty, btnShops[i]);
-					if (!((mPopup == 1) != (i == 0)) != on) {
+					bool on = GUI.Toggle(new Rect(x, yNext, size.x, size.y), (mPopup == 1) == (i == 0), string.Empty, btnShops[i]);
+					if (((mPopup == 1) == (i == 0)) != on) {
 						PlayUi();
 						switch (i) {
 						case 0: // coin
@@ -1094,7 +1094,7 @@ public class MusicSelect : BgBase {
 					xRank = 155.0F * scrRatio;
 					
 					// image rect
-					fFrameSize = (float)texFrames[0].width * txtRatio;
+					fFrameSize = texFrames[0].width * txtRatio;
 					fImageSize = fFrameSize - 8.0F * txtRatio;
 					fImageY = (size1.y - fFrameSize) * 0.5F;
 					fImageX = (size1.y - fImageSize) * 0.5F;

@@ -406,7 +406,7 @@ public class Note : MonoBehaviour
 			{
 				saucer.parent = null;
 				LinePop lp = saucer.GetComponent<LinePop>();
-				lp.dir = new Vector3((float)swipeDirection, 0, 0);
+				lp.dir = new Vector3(swipeDirection, 0, 0);
 				lp.enabled = true;
 			}
 		}
@@ -415,7 +415,7 @@ public class Note : MonoBehaviour
 		{
 			lineList[i].parent = null;
 			LinePop lp = lineList[i].GetComponent<LinePop>();
-			lp.dir = new Vector3((float)swipeDirection, 0, 0);
+			lp.dir = new Vector3(swipeDirection, 0, 0);
 			lp.enabled = true;
 		}
 		lineList.Clear();
