@@ -38,11 +38,11 @@ public class BgRun : MonoBehaviour {
 			var rot = transform.rotation;
 			rot *= Quaternion.Euler(0, 180, 0);
 
-			Transform curBac = Instantiate(prefab, pos, rot) as Transform;
+			Transform bgObj = Instantiate(prefab, pos, rot) as Transform;
 			var texs = bgtexs[Global.stageIdx].obj;
-			curBac.renderer.material.mainTexture = texs[Random.Range(0, texs.Length)];
-			curBac.parent = transform;
-			curBac.localPosition = pos;
+			bgObj.renderer.material.mainTexture = texs[Random.Range(0, texs.Length)];
+			bgObj.parent = transform;
+			bgObj.localPosition = pos;
 		}
 
 		var pos2 = transform.position;

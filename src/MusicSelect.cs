@@ -819,7 +819,7 @@ public class MusicSelect : BgBase {
 			Texture2D tex1, tex2;
 			Vector2 size1, size2;
 			Rect rect1, rect2;
-			float xEdge, xJk, xRank, fFrameSize, fImageSize, fImageY, fImageX;
+			float xEdge, xMargin, xRank, fFrameSize, fImageSize, fFrameY, fImageY;
 			
 			GUI.enabled = !IsProcessing();
 			switch (mPopup) {
@@ -882,7 +882,7 @@ public class MusicSelect : BgBase {
 					yNext = 0;
 					GUI.BeginScrollView(rect1, new Vector2(0.0F, scrollPos), rect2);
 					xEdge = 5.0F;
-					xJk = xEdge * 2 * txtRatio;
+					xMargin = xEdge * 2 * txtRatio;
 					
 					// score rect
 					xRank = 155.0F * scrRatio;
@@ -890,8 +890,8 @@ public class MusicSelect : BgBase {
 					// image rect
 					fFrameSize = texFrames[0].width * txtRatio;
 					fImageSize = fFrameSize - 8.0F * txtRatio;
-					fImageY = (size1.y - fFrameSize) * 0.5F;
-					fImageX = (size1.y - fImageSize) * 0.5F;
+					fFrameY = (size1.y - fFrameSize) * 0.5F;
+					fImageY = (size1.y - fImageSize) * 0.5F;
 					
 					foreach (Music music in mMusicList) {
 						GUI.BeginGroup(new Rect(0, yNext, size1.x, size1.y));
@@ -899,7 +899,7 @@ public class MusicSelect : BgBase {
 						int idxFrame = (music.cnt > 0) ? 2 : ((music.fee == 0) ? 1 : 0);
 						tex1 = btnDetails[idxFrame].normal.background;
 						size = new Vector2(tex1.width * scrRatio, tex1.height * scrRatio);
-						if (GUI.Button(new Rect(size1.x - size.x - xJk*2, size1.y - size.y - xJk, size.x, size.y), string.Empty, btnDetails[idxFrame])) {
+						if (GUI.Button(new Rect(size1.x - size.x - xMargin*2, size1.y - size.y - xMargin, size.x, size.y), string.Empty, btnDetails[idxFrame])) {
 							PlayUi();
 							mPopup = 11;
 							musicSelected = music;
@@ -908,7 +908,7 @@ public class MusicSelect : BgBase {
 						if (music.score > 0 && music.rank < texRanks.Length) {
 							Texture2D texRank = texRanks[music.rank];
 							Vector2 sizeRank = new Vector2(texRank.width * txtRatio, texRank.height * txtRatio);
-							GUI.DrawTexture(new Rect(size1.x - xRank - sizeRank.x, (size1.y - xJk - sizeRank.y), sizeRank.x, sizeRank.y), texRank);
+							GUI.DrawTexture(new Rect(size1.x - xRank - sizeRank.x, (size1.y - xMargin - sizeRank.y), sizeRank.x, sizeRank.y), texRank);
 						}
 						if (GUI.Button(new Rect(0, 0, size1.x, size1.y), string.Empty, music.musicid == Global.mMusicId ? btnListOn : btnList) && !IsProcessing() && touchStationary) {
 							PlayUi();
@@ -918,13 +918,13 @@ public class MusicSelect : BgBase {
 						}
 						
 						if (music.image != null) {
-							GUI.DrawTexture(new Rect(4.0F * txtRatio, fImageX, fImageSize, fImageSize), music.image);
+							GUI.DrawTexture(new Rect(4.0F * txtRatio, fImageY, fImageSize, fImageSize), music.image);
 						}
 						else
-							GUI.DrawTexture(new Rect(4.0F * txtRatio, fImageX, fImageSize, fImageSize), texLoading);
+							GUI.DrawTexture(new Rect(4.0F * txtRatio, fImageY, fImageSize, fImageSize), texLoading);
 						
 						tex2 = texFrames[idxFrame];
-						GUI.DrawTexture(new Rect(0, fImageY, fFrameSize, fFrameSize), tex2);
+						GUI.DrawTexture(new Rect(0, fFrameY, fFrameSize, fFrameSize), tex2);
 						
 						y = 8.0F * txtRatio;
 						GUI.Label(new Rect(size1.y + xEdge, y, size1.x, size1.y), music.title, label2);
@@ -1088,7 +1088,7 @@ public class MusicSelect : BgBase {
 					yNext = 0;
 					GUI.BeginScrollView(rect1, new Vector2(0.0F, scrollPos), rect2);
 					xEdge = 5.0F;
-					xJk = xEdge * 2 * txtRatio;
+					xMargin = xEdge * 2 * txtRatio;
 					
 					// score rect
 					xRank = 155.0F * scrRatio;
@@ -1096,8 +1096,8 @@ public class MusicSelect : BgBase {
 					// image rect
 					fFrameSize = texFrames[0].width * txtRatio;
 					fImageSize = fFrameSize - 8.0F * txtRatio;
-					fImageY = (size1.y - fFrameSize) * 0.5F;
-					fImageX = (size1.y - fImageSize) * 0.5F;
+					fFrameY = (size1.y - fFrameSize) * 0.5F;
+					fImageY = (size1.y - fImageSize) * 0.5F;
 					
 					foreach (Album album in mAlbums) {
 						GUI.BeginGroup(new Rect(0, yNext, size1.x, size1.y));
@@ -1116,13 +1116,13 @@ public class MusicSelect : BgBase {
 						}
 						
 						if (album.image != null) {
-							GUI.DrawTexture(new Rect(4.0F * txtRatio, fImageX, fImageSize, fImageSize), album.image);
+							GUI.DrawTexture(new Rect(4.0F * txtRatio, fImageY, fImageSize, fImageSize), album.image);
 						}
 						else
-							GUI.DrawTexture(new Rect(4.0F * txtRatio, fImageX, fImageSize, fImageSize), texLoading);
+							GUI.DrawTexture(new Rect(4.0F * txtRatio, fImageY, fImageSize, fImageSize), texLoading);
 						
 						tex2 = texFrames[0];
-						GUI.DrawTexture(new Rect(0, fImageY, fFrameSize, fFrameSize), tex2);
+						GUI.DrawTexture(new Rect(0, fFrameY, fFrameSize, fFrameSize), tex2);
 						
 						y = 8.0F * txtRatio;
 						GUI.Label(new Rect(size1.y + xEdge, y, size1.x, size1.y), album.title, label2);
@@ -1278,8 +1278,8 @@ public class MusicSelect : BgBase {
 					yNext += size2.y;
 					yNext += 10.0F * scrRatio;
 					
-					string strSpeed = string.Format("{0}p", musicSelected.fee);
-					guiLabel = new GUIContent(strSpeed);
+					string strPrice = string.Format("{0}p", musicSelected.fee);
+					guiLabel = new GUIContent(strPrice);
 					size = lblValue.CalcSize(guiLabel);
 					GUI.Label(new Rect(x, yNext, size.x, size.y), guiLabel, lblValue);
 					x += size.x;
@@ -1308,8 +1308,8 @@ public class MusicSelect : BgBase {
 					GUI.Label(new Rect(x, yNext, size.x, 100.0F), "Premium Ticket", label3);
 					yNext += size.y;
 
-					strSpeed = string.Format("{0}p", musicSelected.price);
-					guiLabel = new GUIContent(strSpeed);
+					strPrice = string.Format("{0}p", musicSelected.price);
+					guiLabel = new GUIContent(strPrice);
 					size = lblValue.CalcSize(guiLabel);
 					GUI.Label(new Rect(x, yNext, size.x, size.y), guiLabel, lblValue);
 					x += size.x;

@@ -35,7 +35,7 @@ public class NoteGroupRun : MonoBehaviour {
 		return true;
 	}
 
-	public char GetType() {
+	public char GetNoteType() {
 		if (noteList.Count == 0) return '0';
 		return noteList[0].type;
 	}

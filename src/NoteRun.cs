@@ -44,8 +44,8 @@ public class NoteRun : MonoBehaviour {
 			width = RunningRun.tickLength;
 		}
 
-		Transform gr = transform.Find("Line");
-		ParticleEmitter pe = gr.particleEmitter;
+		Transform tr = transform.Find("Line");
+		ParticleEmitter pe = tr.particleEmitter;
 		int particleNum = Mathf.RoundToInt(width / gapParticle);
 		pe.Emit(particleNum);
 		var ps = pe.particles;
@@ -55,8 +55,8 @@ public class NoteRun : MonoBehaviour {
 			var bezier = new Bezier(orig, new Vector3(-RunningRun.tickLength, 0, 0), new Vector3(+RunningRun.tickLength, 0, 0), dest);
 			var bezierWidth = Vector3.Distance(orig, dest) * 1.6f;
 			var bezierGapParticle = bezierWidth / gapParticle;
-			for(var bpTicker = bezierGapParticle ; ipb < bpTicker && ipb < lps; ipb++) {
-				ps[ipb].position = bezier.GetPointAtTime(ipb/bpTicker);
+			for( ; ipb < bezierGapParticle && ipb < lps; ipb++) {
+				ps[ipb].position = bezier.GetPointAtTime(ipb/bezierGapParticle);
 			}
 			orig = dest;
 		}
@@ -83,11 +83,11 @@ public class NoteRun : MonoBehaviour {
 		}
 
 		if (swipeDirection != 0) {
-			gr = transform.Find("Indi");
+			tr = transform.Find("Indi");
 			if (swipeDirection > 0) {
-				gr.renderer.material.mainTexture = texUp;
+				tr.renderer.material.mainTexture = texUp;
 			}
-			pe = gr.particleEmitter;
+			pe = tr.particleEmitter;
 			pe.Emit(1);
 			ps = pe.particles;
 			ps[0].position = new Vector3(0, 0, -4);
@@ -107,11 +107,11 @@ public class NoteRun : MonoBehaviour {
 	}
 	
 	public void DrawHit() {
-		ParticleEmitter gr = particleEmitter;
-		gr.ClearParticles();
+		ParticleEmitter pe = particleEmitter;
+		pe.ClearParticles();
 		if (swipeDirection != 0) {
-			gr = transform.Find("Indi").particleEmitter;
-			gr.ClearParticles();
+			pe = transform.Find("Indi").particleEmitter;
+			pe.ClearParticles();
 		}
 	}
 }

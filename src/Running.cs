@@ -254,7 +254,7 @@ public class Running : RunningBase
         case '3':
             bGenNote = true;
             if (note == '6')
-                goto FRBLU_CHECKED;
+                goto LEFT_CHECKED;
 
             //左側に消せるノートがあるかスキャン
             for (int lp = track - 1; lp > leftLimit; --lp) {
@@ -273,7 +273,7 @@ public class Running : RunningBase
                     break;
 
                 default:
-                    goto FRBLU_CHECKED;
+                    goto LEFT_CHECKED;
                 }
                 if (slideDirection != 0)
                     break;
@@ -281,7 +281,7 @@ public class Running : RunningBase
             if (note == '5')
                 break;		//左を優先。5は右スキャン不要
 
-FRBLU_CHECKED:            
+LEFT_CHECKED:            
             if (slideDirection == 0) {
                 //右側に消せるノートがあるかスキャン
                 for (int lp = track + 1; lp < Global.mLane; ++lp) {
@@ -300,14 +300,14 @@ FRBLU_CHECKED:
                         break;
 
                     default:
-                        goto UP_CHECKED;
+                        goto RIGHT_CHECKED;
                     }
                     if (slideDirection != 0)
                         break;
                 }
             }
 
-UP_CHECKED:
+RIGHT_CHECKED:
             break;
 
         default:

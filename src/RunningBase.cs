@@ -97,16 +97,16 @@ public abstract class RunningBase : BgBase
     {
         Quaternion    rtnX90 = Quaternion.Euler( 90, 0, 0 );
         
-        int       wait = Random.Range( 0, 3 );
+        int       colorIdx = Random.Range( 0, 3 );
         {
             Transform     clone = Instantiate( preHitCircle, pos, Quaternion.identity ) as Transform;
             clone.parent = parent;
             clone.localRotation = rtnX90;
             HitCircle       circle = clone.GetComponent<HitCircle>();
-            circle.Init( 1, wait );
-            wait++;
-            if (wait >= 3)
-                wait = 0;
+            circle.Init( 1, colorIdx );
+            colorIdx++;
+            if (colorIdx >= 3)
+                colorIdx = 0;
         }
 
         {
@@ -114,10 +114,10 @@ public abstract class RunningBase : BgBase
             clone.parent = parent;
             clone.localRotation = rtnX90;
             HitCircle       circle = clone.GetComponent<HitCircle>();
-            circle.Init( 2, wait );
-            wait++;
-            if (wait >= 3)
-                wait = 0;
+            circle.Init( 2, colorIdx );
+            colorIdx++;
+            if (colorIdx >= 3)
+                colorIdx = 0;
         }
 
         {
@@ -125,7 +125,7 @@ public abstract class RunningBase : BgBase
             clone.parent = parent;
             clone.localRotation = rtnX90;
             HitCircle       circle = clone.GetComponent<HitCircle>();
-            circle.Init( 3, wait );
+            circle.Init( 3, colorIdx );
         }
     }
 
@@ -239,39 +239,39 @@ public abstract class RunningBase : BgBase
     private void OnGUI()
     {
         Texture2D       img;
-        Vector2         pos;
+        Vector2         size;
 
         if (playStatus == PLAYSTATUS.PAUSE) {
-            Rect		    rext2d = new Rect( 0, 0, scrWidth, scrHeight );
-            GUI.DrawTexture( rext2d, texPauseBg, ScaleMode.StretchToFill );
+            Rect		    rect = new Rect( 0, 0, scrWidth, scrHeight );
+            GUI.DrawTexture( rect, texPauseBg, ScaleMode.StretchToFill );
 
-            float           scrXhalf = scrWidth / 5;
-            float           scrYhalf = scrHeight * 0.62f;
+            float           posX = scrWidth / 5;
+            float           posY = scrHeight * 0.62f;
 
             img = btnPauses[0].normal.background;
-            pos.x = img.width * scrRatio;
-            pos.y = img.height * scrRatio;
-            if (GUI.Button( new Rect( scrXhalf, scrYhalf, pos.x, pos.y ), string.Empty, btnPauses[0] )) {
+            size.x = img.width * scrRatio;
+            size.y = img.height * scrRatio;
+            if (GUI.Button( new Rect( posX, posY, size.x, size.y ), string.Empty, btnPauses[0] )) {
                 PlayUi();
                 MusicLoading.playScene = false;
                 Application.LoadLevel( "MusicLoading" );
             }
 
             img = btnPauses[1].normal.background;
-            pos.x = img.width * scrRatio;
-            pos.y = img.height * scrRatio;
-            scrXhalf = scrWidth * 4 / 5 - pos.x;
-            if (GUI.Button( new Rect( scrXhalf, scrYhalf, pos.x, pos.y ), string.Empty, btnPauses[1] )) {
+            size.x = img.width * scrRatio;
+            size.y = img.height * scrRatio;
+            posX = scrWidth * 4 / 5 - size.x;
+            if (GUI.Button( new Rect( posX, posY, size.x, size.y ), string.Empty, btnPauses[1] )) {
                 PlayUi();
                 DoResume();
             }
         } else {
             img = btnPauses[2].normal.background;
-            pos.x = img.width * scrRatio;
-            pos.y = img.height * scrRatio;
-            float           scrXhalf = scrWidth / 2 - pos.x / 2;
-            float           scrY = scrHeight / 30;
-            if (GUI.Button( new Rect( scrXhalf, scrY, pos.x, pos.y ), string.Empty, btnPauses[2] )) {
+            size.x = img.width * scrRatio;
+            size.y = img.height * scrRatio;
+            float           posX = scrWidth / 2 - size.x / 2;
+            float           posY = scrHeight / 30;
+            if (GUI.Button( new Rect( posX, posY, size.x, size.y ), string.Empty, btnPauses[2] )) {
                 PlayUi();
                 DoPause();
             }

@@ -21,7 +21,7 @@ public class RunningRun : RunningBase {
 
 	public Transform charParent;
 	public Transform[] chars;
-	Animation Character;
+	Animation charAnim;
 	Renderer renBooster;
 	Renderer renAttack;
 	ParticleEmitter emitterBooster;
@@ -84,11 +84,11 @@ public class RunningRun : RunningBase {
 			trans.position = pos;
 			var cam = Camera.main;
 			cameraForm = cam.transform;
-			var ss = cam.WorldToScreenPoint(posBase);
-			ss.z -= 13;
-			hitPos = cam.ScreenToWorldPoint(ss);
-			ss.z -= 1;
-			timingCursor.position = cam.ScreenToWorldPoint(ss);
+			var posScreen = cam.WorldToScreenPoint(posBase);
+			posScreen.z -= 13;
+			hitPos = cam.ScreenToWorldPoint(posScreen);
+			posScreen.z -= 1;
+			timingCursor.position = cam.ScreenToWorldPoint(posScreen);
 			var newScale = new Vector3(1.9f, 1.9f, 1);
 			timingCursor.localScale = newScale;
 
@@ -103,23 +103,23 @@ public class RunningRun : RunningBase {
 		charTr.parent = charParent;
 		charTr.localPosition = Vector3.zero;
 		charTr.localRotation = Quaternion.identity;
-		Character = charTr.animation;
+		charAnim = charTr.animation;
 		var cr = charTr.GetComponent<CharRun>();
 		renBooster = cr.renBooster;
 		renAttack = cr.renAttack;
 		emitterBooster = cr.emitterBooster;
 
-		foreach (AnimationState state in Character) {
+		foreach (AnimationState state in charAnim) {
 			state.wrapMode = WrapMode.Once;
 		}
-		Character["idle"].wrapMode = WrapMode.Loop;
-		Character["ready"].wrapMode = WrapMode.Loop;
-		Character["run"].wrapMode = WrapMode.Loop;
-		Character["run_fever"].wrapMode = WrapMode.Loop;
-		Character["attack_quick"].wrapMode = WrapMode.Loop;
-		Character["attack_quick_fever"].wrapMode = WrapMode.Loop;
-		Character["dazzle"].wrapMode = WrapMode.Loop;
-		Character.Play("ready");
+		charAnim["idle"].wrapMode = WrapMode.Loop;
+		charAnim["ready"].wrapMode = WrapMode.Loop;
+		charAnim["run"].wrapMode = WrapMode.Loop;
+		charAnim["run_fever"].wrapMode = WrapMode.Loop;
+		charAnim["attack_quick"].wrapMode = WrapMode.Loop;
+		charAnim["attack_quick_fever"].wrapMode = WrapMode.Loop;
+		charAnim["dazzle"].wrapMode = WrapMode.Loop;
+		charAnim.Play("ready");
 
 		audioSrc.clip = Global.mAudioClip;
 		audioSrc.loop = false;
@@ -164,12 +164,12 @@ public class RunningRun : RunningBase {
 				note.type = NoteRun.TypeUp;
 			}
 
-			if (mWas == null || (note.type != NoteRun.TypeNormal && note.type != NoteRun.TypeLong) || mWas.GetType() != note.type) {
-				var collider = Instantiate(preNoteGroup) as Transform;
-				collider.parent = transform;
-				collider.localPosition = Vector3.zero;
-				collider.localScale = Vector3.one;
-				mWas = collider.GetComponent<NoteGroupRun>();
+			if (mWas == null || (note.type != NoteRun.TypeNormal && note.type != NoteRun.TypeLong) || mWas.GetNoteType() != note.type) {
+				var clone = Instantiate(preNoteGroup) as Transform;
+				clone.parent = transform;
+				clone.localPosition = Vector3.zero;
+				clone.localScale = Vector3.one;
+				mWas = clone.GetComponent<NoteGroupRun>();
 				if (note.type != NoteRun.TypeNormal) {
 					note.beginTouch = true;
 				} else {
@@ -252,8 +252,8 @@ public class RunningRun : RunningBase {
 			}
 		}
 
-        if (!Character.isPlaying) {
-			AnimSomething();
+        if (!charAnim.isPlaying) {
+			PlayRunAnim();
 		}
 
 	}
@@ -328,7 +328,7 @@ public class RunningRun : RunningBase {
 						TouchFx(false);
 					}
 				}
-				if (Character.IsPlaying(GetAnimName("attack_quick"))) AnimSomething();
+				if (charAnim.IsPlaying(GetAnimName("attack_quick"))) PlayRunAnim();
 			} else {
 				NoteRun note = null;
 				if(mNoteList.Count > 0) {
@@ -491,7 +491,7 @@ public class RunningRun : RunningBase {
 		Global.hitCounts[judgeIdx]++;
 		judgeMsg.ShowMsg(0);
 
-		AnimSomething();
+		PlayRunAnim();
 
 		if (Global.mVibrate) Handheld.Vibrate();
 	}
@@ -503,11 +503,11 @@ public class RunningRun : RunningBase {
 	}
 
 	protected override void HndlFeverChg() {
-		AnimSomething();
+		PlayRunAnim();
 	}
 
 
-	void AnimSomething() {
+	void PlayRunAnim() {
 				if (life <= 30) {
 			PlayAnim("dazzle");
 		} else {
@@ -541,8 +541,8 @@ public class RunningRun : RunningBase {
 
 	void PlayAnim(string name) {
 		var anim = GetAnimName(name);
-		if (!Character.IsPlaying(anim)) {
-			Character.Play(anim);
+		if (!charAnim.IsPlaying(anim)) {
+			charAnim.Play(anim);
 			renBooster.enabled = (anim == "run_fever" || name == "attack_quick");
 			if (emitterBooster != null) {
 				if (anim == "run_fever" || name == "attack_quick") {
