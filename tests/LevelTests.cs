@@ -7,7 +7,7 @@ using Xunit;
 
 public class LevelTests
 {
-    // Job 22: every script of the game sits in a level or a prefab of one, and the level's own scripts start.
+    // Every script of the game sits in a level or a prefab of one, and the level's own scripts start.
     [Fact]
     public void EveryScriptSitsInALevelAndRuns()
     {

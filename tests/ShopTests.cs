@@ -20,7 +20,6 @@ public class ShopTests
 
     static string Cache(string file) { return Path.Combine(Application.temporaryCachePath, "music", file); }
 
-    // Job 7
     [Fact]
     public void SongDetailKeepsSpeedPrelistensBuysAndPlays()
     {
@@ -58,7 +57,6 @@ public class ShopTests
         Assert.Equal(1000, Global.mCoin);
     }
 
-    // Job 9
     [Fact]
     public void AlbumTabListsAlbumsAndItsSongsAndBuyOwnsThemAll()
     {
@@ -98,7 +96,6 @@ public class ShopTests
         Assert.Contains("texture getalbumdata", game.Screen());
     }
 
-    // Job 11
     [Fact]
     public void LoadingCachesTheSongCountsThePlayChargesTheFeeAndStartsPlayTap()
     {
